@@ -33,10 +33,9 @@ fi
 start 443 /usr/bin/python3 $stubs/signon.py $run/cert.pem $run/key.pem
 
 export ODBCINI=$stubs/odbc.ini
-start 9000 fastcgi-mono-server4 /applications=/:$repo/003_MobileGrid/src/MobileGrid /socket=tcp:127.0.0.1:9000
-start 9001 fastcgi-mono-server4 /applications=/:$repo/002_cuTokenAuthLib/example /socket=tcp:127.0.0.1:9001
 for site in "8080 $repo/003_MobileGrid/src/MobileGrid 9000" "8081 $repo/002_cuTokenAuthLib/example 9001"; do
   set -- $site
+  start $3 fastcgi-mono-server4 /applications=/:$2 /socket=tcp:127.0.0.1:$3
   echo "server { listen 127.0.0.1:$1; root $2; location / { fastcgi_pass 127.0.0.1:$3;
     include /etc/nginx/fastcgi_params; fastcgi_param PATH_INFO \"\";
     fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name; } }"
