@@ -64,12 +64,15 @@ rm -f $run/cookies
 check "sign-on: an unknown token redirects with the service's message" "302 https://login.landenor.edu/login" "$(signon CUTOKENTNG=unknown)"
 check "sign-on: AUTHREASON holds the service's message" "Set-Cookie: AUTHREASON=Invalid or expired token; domain=.landenor.edu; path=/" "$(grep -o 'Set-Cookie: AUTHREASON.*/' $run/headers)"
 
-# Mail uploader: a permitted sender's picture, and a sender without permission on the grid
+# Mail uploader: a permitted sender's picture, a sender without permission on the grid, then mails it passes over:
+# a sender that is no mobile number, a subject without column and alt text, an unknown number, an unknown grid
 rm -rf $run/pop3/Maildir/new/* $run/pop3/Maildir/cur/* $run/upload && mkdir $run/upload
 /usr/bin/python3 - $run/pop3/Maildir/new <<'PY'
 import base64, email.message, sys
 gif = base64.b64decode('R0lGODlhAQABAIAAAP///wAAACH5BAEAAAAALAAAAAABAAEAAAICRAEAOw==')
-for n, sender, subject in (1, '5551234567@renvidor.example', 'week,day1,a picture'), (2, '5559876543@other.example', 'month,jan,x'):
+for n, sender, subject in (1, '5551234567@renvidor.example', 'week,day1,a picture'), (2, '5559876543@other.example', 'month,jan,x'), \
+    (3, 'carol@campus.example', 'week,day1,x'), (4, '5551234567@renvidor.example', 'week'), \
+    (5, '5550000000@renvidor.example', 'week,day1,x'), (6, '5551234567@renvidor.example', 'year,day1,x'):
     m = email.message.EmailMessage()
     m['From'], m['To'], m['Subject'] = sender, 'mailuser@university.example', subject
     m.set_content('Look at this\n----------\nSent from my phone')
@@ -79,7 +82,7 @@ for n, sender, subject in (1, '5551234567@renvidor.example', 'week,day1,a pictur
 PY
 chown nobody:nogroup $run/pop3/Maildir/new/*
 output=$(cd $run/upload && ODBCINI=$repo/stubs/odbc.ini mono $repo/001_mailupload/bin/Debug/net48/mailupload.exe 2>&1)
-check "uploader: count and connection" "2 Successfuly connected." "$(sed -n '1p;$p' <<< "$output" | tr -d '\n')"
+check "uploader: count and connection" "6 Successfuly connected." "$(sed -n '1p;$p' <<< "$output" | tr -d '\n')"
 check "uploader: picture and 105x105 JPEG thumbnail, no text file" 'c:\mailupload\\DeskImage\1.pic.gif: GIF image data
 c:\mailupload\\WapImage\1.pic.gif: JPEG image data 105x105' "$(cd $run/upload && file -N * | sed -E 's/(data).*( [0-9]+x[0-9]+).*/\1\2/; s/(GIF image data).*/\1/')"
 check "uploader: the row, body cut at the footer" 'a picture|c:\mailupload\\WapImage\1.pic.gif|alice|g1|r1|c1|Look at this' \

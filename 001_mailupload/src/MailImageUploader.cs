@@ -71,6 +71,8 @@ namespace mailupload
 					string tempSub=msg.Subject.ToString();
 					string[] temp;
 					temp=tempSub.Split(',');
+					if(temp.Length<3)
+						continue;
 					GridName=temp[0].ToUpper();
 					colName=temp[1].ToUpper();
 					altText=temp[2];
@@ -94,6 +96,11 @@ namespace mailupload
 					ds.Reset();
 					oDCmd.Fill(ds, "MessageGridInfo");
 					System.Data.DataTable myTable = ds.Tables["MessageGridInfo"];
+					if(myTable.Rows.Count==0)
+					{
+						oConn.Close();
+						continue;
+					}
 					System.Data.DataRow myRow = myTable.Rows[0];
 					gridDefUID = myRow["UniqueID"].ToString();
 					oConn.Close();
@@ -106,10 +113,17 @@ namespace mailupload
 						ds.Reset();
 						oDCmd2.Fill(ds, "MessageGridDefs");
 						System.Data.DataTable myTable2 = ds.Tables["MessageGridDefs"];
+						if(myTable2.Rows.Count==0)
+						{
+							oConn.Close();
+							continue;
+						}
 						System.Data.DataRow myRow2 = myTable2.Rows[0];
 						SenderUserName = myRow2["UserName"].ToString();
 						oConn.Close();
 					}
+					else
+						continue;
 					//to check whether the sender have the permissions or not
 					oDCmd=new System.Data.Odbc.OdbcDataAdapter("select gridID from MessageGridPermissions where userid = ?",oConn);
 					oDCmd.SelectCommand.Parameters.AddWithValue("@userid", SenderUserName);
@@ -146,6 +160,8 @@ namespace mailupload
 								System.Drawing.Image thumb = img.GetThumbnailImage(105,105,callb,new System.IntPtr());
 								System.IO.MemoryStream mems = new System.IO.MemoryStream();
 								thumb.Save(tarfilepath,System.Drawing.Imaging.ImageFormat.Jpeg);
+								thumb.Dispose();
+								img.Dispose();
 
 						
 								//using grid definitions..grid id, sender as row and column name
