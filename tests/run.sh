@@ -35,6 +35,8 @@ rm -f $run/sent/new/* $run/cookies
 check "getGrids: only the grids the user has permission on" "WEEK|" "$(page 'MessageGridMail.aspx?menu=getGrids&username=bob')"
 check "getGridColUsr" "alice,bob;DAY1,DAY2" "$(page 'GridMessages.aspx?menu=getGridColUsr&gridname=WEEK')"
 check "getMessages: the user's cell only" "hello|again" "$(page 'GridMessages.aspx?menu=getMessages&username=alice&gridname=WEEK&colname=DAY1')"
+check "getMessages: concurrent sessions each get an answer" "40 200" "$(seq 40 | xargs -P 8 -I{} curl -s -o /dev/null -w '%{http_code}\n' \
+  'http://127.0.0.1:8080/GridMessages.aspx?menu=getMessages&username=alice&gridname=WEEK&colname=DAY1' | sort | uniq -c | sed 's/^ *//')"
 check "getGridRowCol: only permitted grids" "WEEK-DAY1,DAY2" "$(page 'MessageGridGetImages.aspx?menu=getGridRowCol&username=bob')"
 check "getMyImgDet" "link1,pic1,hello,alt1;link2,pic2,again,alt2" "$(page 'MessageGridGetImages.aspx?menu=getMyImgDet&username=alice&gridname=WEEK&colname=DAY1')"
 check "getAllImgDet: the whole column" "alt1,pic1,hello;alt2,pic2,again;alt3,pic3,hi" "$(page 'MessageGridGetImages.aspx?menu=getAllImgDet&username=alice&gridname=WEEK&colname=DAY1')"

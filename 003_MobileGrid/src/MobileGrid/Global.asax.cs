@@ -13,7 +13,10 @@
 		}	
 		
 
-		public static OdbcConnection dbConn;
+		public static OdbcConnection dbConn
+		{
+			get { return (OdbcConnection)System.Web.HttpContext.Current.Session["dbConn"]; }
+		}
 		private string dbDSN = "DSN=cpsc;UID=zenladex;Pwd=DB_PASSWORD_PLACEHOLDER";
 		public static string mailDomain = "campus.example";
 		public static string dbDomain = "deptdb.zenladex";
@@ -30,7 +33,7 @@
  
 		protected void Session_Start(Object sender, EventArgs e)
 		{
-			dbConn = new OdbcConnection(dbDSN);
+			Session["dbConn"] = new OdbcConnection(dbDSN);
 		}
 
 		protected void Application_BeginRequest(Object sender, EventArgs e)
