@@ -45,6 +45,7 @@ public class ftpLogin
 			/*
 			 * If couldn't connect to server 
 			 */
+			cleanup();
 			return false;
 		}
 
@@ -135,7 +136,7 @@ public class ftpLogin
 		}
 		char[] seperator={(char)(10)};
 		string[] mess = mes.Split(seperator);
-		if (mes.Length>2) {
+		if (mess.Length>2) {
 			mes=mess[mess.Length-2];
 		}else {
 			mes=mess[0];

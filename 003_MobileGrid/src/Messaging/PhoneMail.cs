@@ -15,7 +15,7 @@
 			mail.From = sender;
 			
 			if(self)
-				mail.To = sender;
+				mail.To = sender + ";";
 
 			for(int jj = 0; jj < recipients.Length; jj++)
 				if(recipients[jj] != null && recipients[jj].Length > 0)

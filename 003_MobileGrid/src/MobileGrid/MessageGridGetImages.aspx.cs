@@ -92,6 +92,9 @@
 					string whereClause1 = "RowOrColumn = 'row'";
 					string whereClause2 = "RowOrColumn = 'col'";
 
+					if(rowColSentId.Select(whereClause1).Length == 0 || rowColSentId.Select(whereClause2).Length == 0)
+						break;
+
 					string rowSent = rowColSentId.Select(whereClause1)[0]["UniqueId"].ToString();
 					string colSent = rowColSentId.Select(whereClause2)[0]["UniqueId"].ToString();
 
@@ -142,6 +145,9 @@
 					DataTable rowColSentId = welcomeScreen.Tables[Global.dbDomain + ".MessageGridDefs"];
 
 					string whereClause1 = "RowOrColumn = 'col'";
+
+					if(rowColSentId.Select(whereClause1).Length == 0)
+						break;
 
 					string colSent = rowColSentId.Select(whereClause1)[0]["UniqueId"].ToString();
 
