@@ -111,8 +111,8 @@ namespace mailupload
 						oDCmd2.SelectCommand.Parameters.AddWithValue("@CellNumber", emailAddress);
 						oConn.Open();
 						ds.Reset();
-						oDCmd2.Fill(ds, "MessageGridDefs");
-						System.Data.DataTable myTable2 = ds.Tables["MessageGridDefs"];
+						oDCmd2.Fill(ds, "MessageGridUsers");
+						System.Data.DataTable myTable2 = ds.Tables["MessageGridUsers"];
 						if(myTable2.Rows.Count==0)
 						{
 							oConn.Close();
@@ -158,7 +158,6 @@ namespace mailupload
 								System.Drawing.Image img = System.Drawing.Image.FromFile(targetfile);
 								System.Drawing.Image.GetThumbnailImageAbort callb = new System.Drawing.Image.GetThumbnailImageAbort(ThumbnailCallback);
 								System.Drawing.Image thumb = img.GetThumbnailImage(105,105,callb,new System.IntPtr());
-								System.IO.MemoryStream mems = new System.IO.MemoryStream();
 								thumb.Save(tarfilepath,System.Drawing.Imaging.ImageFormat.Jpeg);
 								thumb.Dispose();
 								img.Dispose();
