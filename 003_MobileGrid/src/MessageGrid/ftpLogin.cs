@@ -134,7 +134,7 @@ public class ftpLogin
 				break;
 			}
 		}
-		char[] seperator={(char)(10)};
+		char[] seperator={'\n'};
 		string[] mess = mes.Split(seperator);
 		if (mess.Length>2) {
 			mes=mess[mess.Length-2];
