@@ -77,14 +77,13 @@
 				
 				case "generalMail":		// To Mail your friends
 				{
-					string user = Request.Params["username"];
 					string turecepients = Request.Params["to"];
 					string subject = Request.Params["subject"];
 					string body = Request.Params["body"];
 
 					string[] recepients = turecepients.Split(";".ToCharArray());
 
-					sendMail(user + "@" + Global.mailDomain, recepients, subject, body,false);
+					sendMail(username + "@" + Global.mailDomain, recepients, subject, body,false);
 					Response.Write("Mail has been sent");
 					break;
 				}
