@@ -92,11 +92,13 @@
 					string whereClause1 = "RowOrColumn = 'row'";
 					string whereClause2 = "RowOrColumn = 'col'";
 
-					if(rowColSentId.Select(whereClause1).Length == 0 || rowColSentId.Select(whereClause2).Length == 0)
+					DataRow[] rowRows = rowColSentId.Select(whereClause1);
+					DataRow[] colRows = rowColSentId.Select(whereClause2);
+					if(rowRows.Length == 0 || colRows.Length == 0)
 						break;
 
-					string rowSent = rowColSentId.Select(whereClause1)[0]["UniqueId"].ToString();
-					string colSent = rowColSentId.Select(whereClause2)[0]["UniqueId"].ToString();
+					string rowSent = rowRows[0]["UniqueId"].ToString();
+					string colSent = colRows[0]["UniqueId"].ToString();
 
 					string gridSent = rowColSentId.Rows[0]["GridName"].ToString();
 
@@ -146,10 +148,11 @@
 
 					string whereClause1 = "RowOrColumn = 'col'";
 
-					if(rowColSentId.Select(whereClause1).Length == 0)
+					DataRow[] colRows = rowColSentId.Select(whereClause1);
+					if(colRows.Length == 0)
 						break;
 
-					string colSent = rowColSentId.Select(whereClause1)[0]["UniqueId"].ToString();
+					string colSent = colRows[0]["UniqueId"].ToString();
 
 					string gridSent = rowColSentId.Rows[0]["GridName"].ToString();
 
